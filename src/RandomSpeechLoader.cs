@@ -1,0 +1,88 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+/// <summary>
+/// Briefly shows a random phrase in one of five text slots when the player moves.
+/// </summary>
+public class RandomSpeechLoader : MonoBehaviour
+{
+    // text array
+    public Text[] rand = new Text[6];
+    public int speechTextNow;
+    string temp;
+    public static RandomSpeechLoader Instance { get; set; }
+
+    void Awake()
+    {
+        Instance = this;
+    }
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    /// <summary>
+    /// Picks a slot from 1 to 7, so slots 6 and 7 (about 2 in 7) show nothing. The phrase index
+    /// steps by 1 to 9 and wraps past 10, for example 8 + 5 = 13, which wraps to 3.
+    /// </summary>
+    public void changeRand()
+    {
+        int random = UnityEngine.Random.Range(1, 8);
+        int randNumber = UnityEngine.Random.Range(1, 10);
+        speechTextNow += randNumber;
+        if (speechTextNow > 10)
+        {
+            speechTextNow -= 10;
+        }
+
+        if (random <= 5)
+        {
+            if (speechTextNow == 1)
+                temp = "Run brudda run!";
+            else if (speechTextNow == 2)
+                temp = "";
+            else if (speechTextNow == 3)
+                temp = "This is not da wae!";
+            else if (speechTextNow == 4)
+                temp = "Smell like ebola...";
+            else if (speechTextNow == 5)
+                temp = "Best of da best";
+            else if (speechTextNow == 6)
+                temp = "";
+            else if (speechTextNow == 7)
+                temp = "*cluck cluck cluck*";
+            else if (speechTextNow == 8)
+                temp = "";
+            else if (speechTextNow == 9)
+                temp = "Bwalalala action";
+            else if (speechTextNow == 10)
+                temp = "";
+            // Several coroutines can overlap. Each one clears its own slot after 1 s, even if a
+            // newer phrase has since been written there.
+            StartCoroutine(AnimateText(random, temp));
+        }
+    }
+
+    /// <summary>
+    /// location is 1-based; only values 1 to 5 touch the array.
+    /// </summary>
+    public IEnumerator AnimateText(int location, string speechText)
+    {
+        if(location <= 5)
+        {
+            rand[location - 1].text = speechText;
+            yield return new WaitForSeconds(1f);
+            rand[location-1].text = "";
+        }
+    }
+
+}
