@@ -133,7 +133,7 @@ public class GameTests
         var lanes = new List<int> { 2 };
         var gaps = new List<int>();
         int frames = 0;
-        while (lanes.Count < 12)
+        while (lanes.Count < 12 && frames < 60 * 20)
         {
             Engine.Step(Frame);
             frames++;
@@ -148,6 +148,7 @@ public class GameTests
                 gaps.Add(frames - gaps.Sum());
             }
         }
+        Assert.Equal(12, lanes.Count);
         Assert.All(lanes.Zip(lanes.Skip(1)), pair => Assert.NotEqual(pair.First, pair.Second));
         Assert.Equal(lanes.Count, ScoreManager.Instance.score);
         Assert.True(gaps[^1] < gaps[0]);
