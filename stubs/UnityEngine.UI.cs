@@ -1,5 +1,6 @@
-// Plain stand-in for Unity's UI package (UnityEngine.UI) and its events, which no registry serves.
-// The components only hold their values (there is no renderer); a tap is Button.onClick.Invoke().
+// Plain stand-in for Unity's UI package (UnityEngine.UI), its events and its ads service
+// (UnityEngine.Advertisements), which no registry serves. The components only hold their values
+// (there is no renderer); a tap is Button.onClick.Invoke(); the ads service is not rebuilt.
 using System;
 
 namespace UnityEngine.Events
