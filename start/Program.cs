@@ -49,7 +49,7 @@ public static class MainScene
     static Image Picture(string name, Transform parent, float x = 0f, float y = 0f, Color? color = null)
     {
         var image = Add<Image>(name, parent, x, y);
-        image.color = color ?? Rgb(1f, 1f, 1f);
+        image.color = color ?? image.color;
         return image;
     }
 

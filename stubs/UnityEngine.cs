@@ -31,7 +31,7 @@ namespace UnityEngine
         {
             time += seconds;
             frame++;
-            var behaviours = Behaviours().Where(b => b.gameObject.activeInHierarchy).ToList();
+            var behaviours = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
             foreach (var b in behaviours.Where(b => !b.started))
                 if (b.gameObject.activeInHierarchy)
                 {
@@ -41,13 +41,13 @@ namespace UnityEngine
             foreach (var b in behaviours)
                 if (b.gameObject.activeInHierarchy)
                     b.Send("Update");
-            foreach (var b in Behaviours().ToList())
+            // A behaviour that became active during this frame started its coroutines this frame,
+            // so none of them is due yet.
+            foreach (var b in behaviours)
                 b.RunCoroutines();
             DG.Tweening.DOTween.Step(seconds);
             Contacts();
         }
-
-        static IEnumerable<MonoBehaviour> Behaviours() => objects.SelectMany(o => o.components.OfType<MonoBehaviour>());
 
         /// <summary>
         /// Two active objects with enabled colliders less than one unit apart on x and y touch;
