@@ -20,9 +20,13 @@ public class Spikes : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Runs every frame during game over, forcing the sprite fully transparent.
+        // At game over the sprite is made fully transparent and the spike goes back to the pool,
+        // which stops its animation, so it can neither hit nor spawn after a retry.
         if (GameController.Instance.isGameOver)
+        {
             transform.GetComponent<SpriteRenderer>().DOFade(0f, 0f);
+            gameObject.SetActive(false);
+        }
     }
 
     IEnumerator Animate()
@@ -33,9 +37,9 @@ public class Spikes : MonoBehaviour
         transform.GetComponent<PolygonCollider2D>().enabled = true;
         yield return new WaitForSeconds(.1f);
         // Fade time drops by 0.025 per point. Example: at 8 s appearanceTime and score 20, it is
-        // 7.5 s. Above 20 the fade uses a fixed 0.7 s, but the waits below still use this
-        // shrinking value.
-        var realAppearanceTime = SpikeController.Instance.appearanceTime - ScoreManager.Instance.score * .025f;
+        // 7.5 s. Above 20 the fade uses a fixed 0.7 s, and the waits below shrink no lower than
+        // that, so the spike is fully shown before it rises.
+        var realAppearanceTime = Mathf.Max(SpikeController.Instance.appearanceTime - ScoreManager.Instance.score * .025f, .7f);
         if (ScoreManager.Instance.score <= 20)
             transform.GetComponent<SpriteRenderer>().DOFade(1f, realAppearanceTime);
         else

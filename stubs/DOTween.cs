@@ -1,7 +1,7 @@
 // Plain stand-in for the DOTween tween library (DG.Tweening), which no registry serves. Only the
 // calls that the scripts make: each tween moves its value from where it stands when the tween
-// begins (the frame after the call) to the end value over its duration in game time; Engine.Step
-// runs the tweens after the coroutines.
+// begins (the first tween step after the call, with no time passed) to the end value over its
+// duration in game time; Engine.Step runs the tweens after the coroutines.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,10 +42,10 @@ namespace DG.Tweening
 
         internal static void Step(float seconds)
         {
-            foreach (var t in tweens.Where(t => t.frame < Engine.frame).ToList())
+            foreach (var t in tweens.Where(t => t.frame <= Engine.frame).ToList())
             {
                 t.apply ??= t.begin();
-                t.elapsed += seconds;
+                t.elapsed += t.frame < Engine.frame ? seconds : 0f;
                 t.apply(t.elapsed >= t.duration ? 1f : t.elapsed / t.duration);
                 if (t.elapsed >= t.duration)
                     tweens.Remove(t);

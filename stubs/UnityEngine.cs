@@ -375,6 +375,11 @@ namespace UnityEngine
         public static int Range(int min, int max) => source.Next(min, max);
     }
 
+    public static class Mathf
+    {
+        public static float Max(float a, float b) => Math.Max(a, b);
+    }
+
     public static class Application
     {
         /// <summary>

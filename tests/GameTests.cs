@@ -153,6 +153,18 @@ public class GameTests
         Assert.Equal(lanes.Count, ScoreManager.Instance.score);
         Assert.True(gaps[^1] < gaps[0]);
         Assert.InRange(SpikeController.Instance.transform.childCount, 2, 4);
+
+        // Where the shrinking waits would reach zero, a spike is still fully shown before it rises.
+        ScoreManager.Instance.score = 100;
+        Run(3);
+        int rising = 0;
+        for (int i = 0; i < 120; i++, Engine.Step(Frame))
+            foreach (var spike in ActiveSpikes().Where(s => s.position.y > -1f && s.position.y < 2f))
+            {
+                rising++;
+                Assert.True(spike.GetComponent<SpriteRenderer>().color.a > 0.9f);
+            }
+        Assert.True(rising > 0);
     }
 
     [Fact]
@@ -230,8 +242,8 @@ public class GameTests
     public void RetryBringsTheGameBackAndRestartsTheChainInTheMiddle()
     {
         PlayUntilHit("play");
-        // Until the spikes of the last game are gone, a retry meets them.
-        Run(3f);
+        // Retries as soon as the panel is in; the spikes of the last game are gone by then.
+        Run(0.8f);
         Assert.True(MainScene.Press("retry"));
         var game = GameController.Instance;
         var audio = AudioManager.Instance;
@@ -246,6 +258,7 @@ public class GameTests
         Run(0.5f);
         Assert.Equal("1", ScoreManager.Instance.scoreText.text);
         Assert.Equal(0f, Assert.Single(ActiveSpikes()).position.x);
+        Assert.False(game.isGameOver);
     }
 
     [Fact]
