@@ -42,7 +42,7 @@ namespace DG.Tweening
 
         internal static void Step(float seconds)
         {
-            foreach (var t in tweens.Where(t => t.frame <= Engine.frame).ToList())
+            foreach (var t in tweens.ToList())
             {
                 t.apply ??= t.begin();
                 t.elapsed += t.frame < Engine.frame ? seconds : 0f;
