@@ -12,7 +12,7 @@ public class RandomSpeechLoader : MonoBehaviour
     // text array
     public Text[] rand = new Text[6];
     public int speechTextNow;
-    string temp;
+    string phrase;
     public static RandomSpeechLoader Instance { get; set; }
 
     void Awake()
@@ -47,28 +47,28 @@ public class RandomSpeechLoader : MonoBehaviour
         if (random <= 5)
         {
             if (speechTextNow == 1)
-                temp = "Run brudda run!";
+                phrase = "Run brudda run!";
             else if (speechTextNow == 2)
-                temp = "";
+                phrase = "";
             else if (speechTextNow == 3)
-                temp = "This is not da wae!";
+                phrase = "This is not da wae!";
             else if (speechTextNow == 4)
-                temp = "Smell like ebola...";
+                phrase = "Smell like ebola...";
             else if (speechTextNow == 5)
-                temp = "Best of da best";
+                phrase = "Best of da best";
             else if (speechTextNow == 6)
-                temp = "";
+                phrase = "";
             else if (speechTextNow == 7)
-                temp = "*cluck cluck cluck*";
+                phrase = "*cluck cluck cluck*";
             else if (speechTextNow == 8)
-                temp = "";
+                phrase = "";
             else if (speechTextNow == 9)
-                temp = "Bwalalala action";
+                phrase = "Bwalalala action";
             else if (speechTextNow == 10)
-                temp = "";
+                phrase = "";
             // Several coroutines can overlap. Each one clears its own slot after 1 s, even if a
             // newer phrase has since been written there.
-            StartCoroutine(AnimateText(random, temp));
+            StartCoroutine(AnimateText(random, phrase));
         }
     }
 
