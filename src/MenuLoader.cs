@@ -171,8 +171,8 @@ public class MenuLoader : MonoBehaviour
     /// </summary>
     public void ChangeSpeech()
     {
-        int random = UnityEngine.Random.Range(1, 5);
-        speechTextNow += random;
+        int step = UnityEngine.Random.Range(1, 5);
+        speechTextNow += step;
         if (speechTextNow > 6)
         {
             speechTextNow -= 6;

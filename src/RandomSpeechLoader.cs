@@ -36,15 +36,15 @@ public class RandomSpeechLoader : MonoBehaviour
     /// </summary>
     public void changeRand()
     {
-        int random = UnityEngine.Random.Range(1, 8);
-        int randNumber = UnityEngine.Random.Range(1, 10);
-        speechTextNow += randNumber;
+        int slot = UnityEngine.Random.Range(1, 8);
+        int step = UnityEngine.Random.Range(1, 10);
+        speechTextNow += step;
         if (speechTextNow > 10)
         {
             speechTextNow -= 10;
         }
 
-        if (random <= 5)
+        if (slot <= 5)
         {
             if (speechTextNow == 1)
                 phrase = "Run brudda run!";
@@ -68,7 +68,7 @@ public class RandomSpeechLoader : MonoBehaviour
                 phrase = "";
             // Several coroutines can overlap. Each one clears its own slot after 1 s, even if a
             // newer phrase has since been written there.
-            StartCoroutine(AnimateText(random, phrase));
+            StartCoroutine(AnimateText(slot, phrase));
         }
     }
 
